@@ -178,18 +178,16 @@ namespace cp_work
                 }
                 else
                 {
-                    // && binds tighter than ||, so any plain argument is accepted for the Unicode
-                    // action, while the multi-byte action stops accepting one once both a file
-                    // name and a code page are set.
-                    if (eAction == EAction.ACTION_MAKE_UNICODE || eAction == EAction.ACTION_MAKE_MBCS && (null == szFileName || !bConvertFromLangID))
+                    // Either conversion takes plain arguments until both a file name and a code
+                    // page are set.
+                    if ((eAction == EAction.ACTION_MAKE_UNICODE || eAction == EAction.ACTION_MAKE_MBCS) && (null == szFileName || !bConvertFromLangID))
                     {
                         if (null == szFileName)
                             szFileName = szSrcArg;
                         else
                         {
-                            // The second plain argument is the code page. It overwrites any value
-                            // set earlier by -l, and it sets bConvertFromLangID, which here only
-                            // marks that a code page is known.
+                            // The second plain argument is the code page. It sets
+                            // bConvertFromLangID, which here only marks that a code page is known.
                             nCodePage = StringToInteger(szArg);
                             if (nCodePage == -1)
                                 return InvalidArgument(szSrcArg);

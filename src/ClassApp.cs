@@ -157,6 +157,8 @@ namespace cp_work
                         if (nLcid == -1)
                             return InvalidArgument(szSrcArg);
                         nCodePage = LangIDToCodePage(nLcid);
+                        if (nCodePage == -1)
+                            return InvalidArgument(szSrcArg);
                         bConvertFromLangID = true;
                     }
                     else if (szArg[1] == 'u' || szArg == "--unicode")

@@ -34,8 +34,9 @@ namespace cp_work
         public static int GetCodePageFromLangID(int nLangID)
         {
             TranslateCharsetInfoWrapper.CHARSETINFO csi = new TranslateCharsetInfoWrapper.CHARSETINFO();
-            // The return value is ignored; if the call fails, csi stays zeroed and 0 is returned.
-            TranslateCharsetInfoWrapper.TranslateCharsetInfo(nLangID, ref csi, TranslateCharsetInfoWrapper.TCI_SRCLOCALE);
+            // A failed call, as for an unknown language identifier, returns -1.
+            if (0 == TranslateCharsetInfoWrapper.TranslateCharsetInfo(nLangID, ref csi, TranslateCharsetInfoWrapper.TCI_SRCLOCALE))
+                return -1;
             // ciACP is the ANSI code page from the filled CHARSETINFO.
             return (int)csi.ciACP;
         }

@@ -38,8 +38,6 @@ namespace cp_work.Tests
 
         static byte[] Unicode(string text) => Encoding.Unicode.GetPreamble().Concat(Encoding.Unicode.GetBytes(text)).ToArray();
 
-        string DefaultRow() => Run("-c")[2];
-
         const string Row1251 = "1251           windows-1251             Cyrillic (Windows)";
 
         [Fact]
@@ -65,12 +63,6 @@ namespace cp_work.Tests
         public void LanguageShowsItsCodePage(string arg)
         {
             Assert.Equal(Row1251, Run(arg).Last());
-        }
-
-        [Fact]
-        public void UnknownLanguageShowsTheDefaultCodePage()
-        {
-            Assert.Equal(DefaultRow(), Run("-l0x7f").Last());
         }
 
         [Fact]
@@ -102,6 +94,7 @@ namespace cp_work.Tests
         [InlineData("Invalid argument specified \"-u\"", "-c", "-u")]
         [InlineData("Invalid argument specified \"-l0x419\"", "-c", "-l0x419")]
         [InlineData("Invalid argument specified \"-l0xzz\"", "-l0xzz")]
+        [InlineData("Invalid argument specified \"-l0x7f\"", "-u", "FILE", "-l0x7f")]
         [InlineData("Not enough parameters.", "-u")]
         [InlineData("Not enough parameters.", "-u", "FILE")]
         [InlineData("Invalid argument specified \"12z\"", "-u", "FILE", "12z")]

@@ -33,9 +33,9 @@ namespace cp_work
 
         public static int GetCodePageFromLangID(int nLangID)
         {
-            TranslateCharsetInfoWrapper.CHARSETINFO csi = new TranslateCharsetInfoWrapper.CHARSETINFO();
+            CHARSETINFO csi = new CHARSETINFO();
             // A failed call, as for an unknown language identifier, returns -1.
-            if (0 == TranslateCharsetInfoWrapper.TranslateCharsetInfo(nLangID, ref csi, TranslateCharsetInfoWrapper.TCI_SRCLOCALE))
+            if (0 == TranslateCharsetInfo(nLangID, ref csi, TCI_SRCLOCALE))
                 return -1;
             // ciACP is the ANSI code page from the filled CHARSETINFO.
             return (int)csi.ciACP;

@@ -54,8 +54,7 @@ namespace cp_work
         private static void ShowLangID()
         {
             Console.WriteLine(SZ_CODEPAGE_FORMAT, "Code Page", "Name", "Description");
-            // nCodePage is the one found from the language identifier; a value of 0 makes
-            // GetEncoding return the system default encoding.
+            // nCodePage is the one found from the language identifier.
             ClassApp.ShowEncodingInfo(Encoding.GetEncoding(ClassApp.nCodePage));
         }
         private static ArrayList ReadFile(bool bUnicode)
